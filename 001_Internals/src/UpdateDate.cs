@@ -1,0 +1,87 @@
+using System;
+using System.Diagnostics;
+using Microsoft.FSharp.Collections;
+using Microsoft.FSharp.Core;
+using FSharpFile = System.IO.File;
+
+[CompilationMapping(SourceConstructFlags.Module)]
+public static partial class UpdateDate
+{
+  /// <summary>
+  /// Rewrites the stored date only when the predicate accepts the whole file text and the date
+  /// pattern matches; otherwise the file is left untouched.
+  /// </summary>
+  [CompilationArgumentCounts(new int[] {1, 1})]
+  public static void updateDate(FSharpFunc<string, bool> predicate, string descriptorPath)
+  {
+    var content = FSharpFile.ReadAllText(descriptorPath);
+    if (!predicate.Invoke(content))
+      return;
+
+    // A null result means the pattern did not match, so there is no date to replace.
+    var matchResult = Common.MatchGroups(UpdateDate.pattern, content);
+    if (matchResult == null)
+      return;
+
+    FSharpList<string> f = matchResult.Value;
+    // Only the first captured group is used, and it must parse as a long; a non-numeric capture
+    // throws FormatException here.
+    UpdateDate.replaceDateNumber(content, descriptorPath, long.Parse(ListModule.Head<string>(f)));
+  }
+
+  public static void updateModifiedDate(string wcPath)
+  {
+    // The filter passed here is not used by getDesriptorPaths, which returns one descriptor path
+    // for every child directory except the version-control one.
+    FSharpList<string> a = VersionDeleter.getDesriptorPaths<FSharpFunc<object, bool>>(new UpdateDate.ObjectFilter(), wcPath);
+    FSharpFunc<string, bool> pred = new UpdateDate.StringFilter();
+    // Files are processed one at a time in list order, and an exception from one file stops the
+    // rest of the list.
+    ListModule.Iterate<string>((FSharpFunc<string, Unit>) new UpdateDate.UpdateDateAction(pred), a);
+  }
+
+  [Serializable]
+  internal class ObjectFilter : FSharpFunc<object, bool>
+  {
+    internal ObjectFilter()
+    {
+    }
+
+    public override bool Invoke(object x)
+    {
+      return Common.any<object>(x);
+    }
+  }
+
+  [Serializable]
+  internal class StringFilter : FSharpFunc<string, bool>
+  {
+    internal StringFilter()
+    {
+    }
+
+    public override bool Invoke(string x)
+    {
+      return Common.any<string>(x);
+    }
+  }
+
+  [Serializable]
+  internal class UpdateDateAction : FSharpFunc<string, Unit>
+  {
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    public FSharpFunc<string, bool> predicate;
+
+    internal UpdateDateAction(FSharpFunc<string, bool> predicate)
+    {
+      this.predicate = predicate;
+    }
+
+    public override Unit Invoke(string descriptorPath)
+    {
+      UpdateDate.updateDate(this.predicate, descriptorPath);
+      // Null is how FSharp.Core represents the single Unit value.
+      return null;
+    }
+  }
+}

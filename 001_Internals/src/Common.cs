@@ -13,6 +13,23 @@ public static class Common
         get { return Internals.SharedOperationState.SharedBuilder; }
     }
 
+    /// flip f a b = f b a
+    public static c flip<a, b, c>(FSharpFunc<a, FSharpFunc<b, c>> f, b x, a y)
+    {
+        return FSharpFunc<a, b>.InvokeFast(f, y, x);
+    }
+
+    public static c uncurry2<a, b, c>(FSharpFunc<a, FSharpFunc<b, c>> f, a x, b y)
+    {
+        return FSharpFunc<a, b>.InvokeFast(f, x, y);
+    }
+
+    /// The filter that accepts everything
+    public static bool any<a>(a x)
+    {
+        return true;
+    }
+
     // Aliases for shorter print format syntax
     public static void printfn2<TFirst, TSecond>(PrintfFormat<FSharpFunc<TFirst, FSharpFunc<TSecond, string>>, Unit, string, string> format, TFirst param1, TSecond param2)
     {
@@ -320,6 +337,26 @@ public static class Common
             if (fail != null)
                 return OperationResult<TResult>.NewFail(fail.item);
             return f.Invoke(((OperationResult<TValue>.Success)x).item);
+        }
+
+        public T Delay<T>(FSharpFunc<Unit, T> f)
+        {
+            return f.Invoke(null);
+        }
+
+        public OperationResult<T> Return<T>(T x)
+        {
+            return OperationResult<T>.NewSuccess(x);
+        }
+
+        public OperationResult<T> ReturnFrom<T>(OperationResult<T> x)
+        {
+            return x;
+        }
+
+        public OperationResult<Unit> Zero()
+        {
+            return OperationResult<Unit>.NewSuccess(null);
         }
     }
 

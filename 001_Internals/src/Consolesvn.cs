@@ -1,4 +1,4 @@
-using FileSystem;
+using static FileSystem;
 using System;
 using System.Collections;
 using System.Diagnostics;
@@ -124,6 +124,45 @@ public static class ConsoleSvn
       Microsoft.FSharp.Collections.FSharpList<string>.Cons(
         quoteArgument(pathUri.ToString()),
         Microsoft.FSharp.Collections.FSharpList<string>.Cons(quoteArgument(copyPath.Path), Microsoft.FSharp.Collections.FSharpList<string>.Empty)));
+  }
+
+  /// <summary>
+  /// Checks the login against the repository with "svn info"; svn keeps it for the calls that
+  /// follow, which pass none.
+  /// </summary>
+  [Microsoft.FSharp.Core.CompilationArgumentCounts(new int[] { 1, 1, 1 })]
+  public static Common.OperationResult<string> authenticate(Uri repositoryUri, string user, string password)
+  {
+    return ConsoleSvn.executeSvn("info", Microsoft.FSharp.Collections.ListModule.OfArray(new[] {
+      quoteArgument(repositoryUri.ToString()), "--username", quoteArgument(user), "--password", quoteArgument(password) }));
+  }
+
+  [Microsoft.FSharp.Core.CompilationArgumentCounts(new int[] { 1, 1, 1 })]
+  public static Common.OperationResult<string> copy(Uri sourceUri, Uri destUri, SvnComment comment)
+  {
+    return ConsoleSvn.executeSvn("copy", Microsoft.FSharp.Collections.ListModule.OfArray(new[] {
+      quoteArgument(sourceUri.ToString()), quoteArgument(destUri.ToString()), getCommentArgument(comment) }));
+  }
+
+  [Microsoft.FSharp.Core.CompilationArgumentCounts(new int[] { 1, 1, 1, 1 })]
+  public static Common.OperationResult<string> copyRevision(string revision, Uri sourceUri, Uri destUri, SvnComment comment)
+  {
+    return ConsoleSvn.executeSvn("copy", Microsoft.FSharp.Collections.ListModule.OfArray(new[] {
+      "-r", quoteArgument(revision), quoteArgument(sourceUri.ToString()), quoteArgument(destUri.ToString()), getCommentArgument(comment) }));
+  }
+
+  [Microsoft.FSharp.Core.CompilationArgumentCounts(new int[] { 1, 1 })]
+  public static Common.OperationResult<string> commit(string path, SvnComment comment)
+  {
+    return ConsoleSvn.executeSvn("commit", Microsoft.FSharp.Collections.ListModule.OfArray(new[] {
+      quoteArgument(path), getCommentArgument(comment) }));
+  }
+
+  [Microsoft.FSharp.Core.CompilationArgumentCounts(new int[] { 1, 1 })]
+  public static Common.OperationResult<string> deleteServerDir(SvnComment comment, Uri dirUri)
+  {
+    return ConsoleSvn.executeSvn("delete", Microsoft.FSharp.Collections.ListModule.OfArray(new[] {
+      quoteArgument(dirUri.ToString()), getCommentArgument(comment) }));
   }
 
   /// <summary>

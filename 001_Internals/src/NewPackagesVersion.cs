@@ -340,6 +340,12 @@ public static partial class NewPackagesVersion
         }));
     }
 
+    internal static Uri printUriDeletion(Uri uri)
+    {
+        Common.printfn<string>(new PrintfFormat<FSharpFunc<string, string>, Unit, string, string, string>("%s"), uri.ToString());
+        return uri;
+    }
+
     public static Common.OperationResult<string> deleteVersion(Uris.SlashedUri _arg1, string version, string user, string password, FileSystem.ExistentPath<FileSystem.FileSystemPath> commentFile)
     {
         Uri repoUri = _arg1.item;

@@ -154,6 +154,18 @@ public static partial class PackageConverter {
             }))));
     }
 
+    /// <summary>
+    /// Moves the package's content to the temp folder, recreates the package with branches and
+    /// tags, then moves the content into its trunk; the first failure stops the rest.
+    /// </summary>
+    public static Common.OperationResult<Unit> toFlat(string baseUri, string packageSubpath) {
+        var builder = Common.ResultBuilder;
+        return builder.Delay(func((Unit unit) =>
+            builder.Bind(moveContentToTemp(baseUri, packageSubpath), func((Unit a) =>
+                builder.Bind(createDirs(baseUri, packageSubpath), func((Unit b) =>
+                    builder.ReturnFrom(moveContentToTrunk(baseUri, packageSubpath))))))));
+    }
+
     public static void convertPackage(string baseUri, string packageSubpath) {
         printLine("Конвертирование пакета [%s]", packageSubpath);
         var packageUri = baseUri + packageSubpath;

@@ -4,12 +4,37 @@ using System.Diagnostics;
 using System.IO;
 using System.Runtime.CompilerServices;
 using Microsoft.FSharp.Core;
+using static Microsoft.FSharp.Core.LanguagePrimitives;
 
 /// <summary>
 /// Functonality for building  FlatPackageFile paths depending on Package/AllSchemas/AllDatas/Schema/Data roots 
 /// </summary>
 public static partial class PackageStructure
 {
+    [CompilationMapping(SourceConstructFlags.Value)]
+    public static string SchemasFolderName { get { return "Schemas"; } }
+
+    [CompilationMapping(SourceConstructFlags.Value)]
+    public static string DatasFolderName { get { return "Data"; } }
+
+    [CompilationMapping(SourceConstructFlags.Value)]
+    public static string ResourcesFolderName { get { return "Resources"; } }
+
+    [CompilationMapping(SourceConstructFlags.Value)]
+    public static string SchemaMetadataFileName { get { return "metadata.json"; } }
+
+    [CompilationMapping(SourceConstructFlags.Value)]
+    public static string LocalizationFolderName { get { return "Localization"; } }
+
+    /// <summary>
+    /// The schemas folder under a package root.
+    /// </summary>
+    public static T createSchemasPath<T, U>(Common.ISlashed<T, U> root)
+        where T : Common.ISlashed<T, U>
+    {
+        return root.addStringAndSlash(SchemasFolderName);
+    }
+
     /// <summary>
     /// Create a path within  a Schema part folder or sub folder
     /// Always include the Schema Folder and the Part Folder. 

@@ -1,5 +1,7 @@
 using System;
 using System.Diagnostics;
+using System.Text;
+using System.Text.RegularExpressions;
 using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Core;
 using FSharpFile = System.IO.File;
@@ -7,6 +9,25 @@ using FSharpFile = System.IO.File;
 [CompilationMapping(SourceConstructFlags.Module)]
 public static partial class UpdateDate
 {
+  /// <summary>
+  /// The number inside ModifiedOnUtc's "\/Date(...)\/", as the first group.
+  /// </summary>
+  [CompilationMapping(SourceConstructFlags.Value)]
+  public static string pattern
+  {
+    get { return @"(?<=""ModifiedOnUtc""\s*:\s*""\\/Date\()(\d+)"; }
+  }
+
+  /// <summary>
+  /// Writes the descriptor back with the date number raised by one, as UTF-8 with BOM.
+  /// </summary>
+  [CompilationArgumentCounts(new int[] {1, 1, 1})]
+  public static void replaceDateNumber(string content, string descriptorPath, long date)
+  {
+    string contents = new Regex(UpdateDate.pattern).Replace(content, (date + 1).ToString(), 1);
+    FSharpFile.WriteAllText(descriptorPath, contents, new UTF8Encoding(true));
+  }
+
   /// <summary>
   /// Rewrites the stored date only when the predicate accepts the whole file text and the date
   /// pattern matches; otherwise the file is left untouched.

@@ -1,5 +1,8 @@
 using System;
 using System.Diagnostics;
+using System.IO;
+using System.Text;
+using System.Text.RegularExpressions;
 using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Core;
 
@@ -15,6 +18,18 @@ public static partial class VersionDeleter
   {
     FSharpList<string> list = ListModule.Map<string, string>((FSharpFunc<string, string>) new VersionDeleter.DescriptorPathBuilder(), FileSystem.getChildDirsExceptSvn(wcPath));
     return list;
+  }
+
+  /// <summary>
+  /// Removes, line and all, every property whose key ends in caption, so "Version" and
+  /// "PackageVersion" both remove the "PackageVersion" lines, those in DependsOn included.
+  /// </summary>
+  [CompilationArgumentCounts(new int[] {1, 1})]
+  public static void removeVersion(string caption, string filePath)
+  {
+    string pattern = @"^[ \t]*""[^""\r\n]*" + Regex.Escape(caption) + @"""\s*:[^\r\n]*\r?\n";
+    string contents = Regex.Replace(File.ReadAllText(filePath), pattern, "", RegexOptions.Multiline);
+    File.WriteAllText(filePath, contents, new UTF8Encoding(true));
   }
 
   public static void cleanVersionsInWorkingCopy(string wcPath)

@@ -19,6 +19,11 @@ public static partial class PackagesVersion
     Common.printfn<string>(new PrintfFormat<FSharpFunc<string, string>, Unit, string, string, string>("[ERROR]: %s"), errStr);
   }
 
+  internal static Tuple<Uri, T> printUriDeletion<T>(Uri uri, T destPath)
+  {
+    return new Tuple<Uri, T>(NewPackagesVersion.printUriDeletion(uri), destPath);
+  }
+
   /// <summary>
   /// Appends a slash only when one is missing, so "a/b" and "a/b/" both become "a/b/".
   /// </summary>

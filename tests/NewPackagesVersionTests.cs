@@ -59,19 +59,25 @@ namespace Tests
         [Fact]
         public void CheckVersionExistenceWarnsOfEachDifferingVersion()
         {
-            string copyPath = Svn.TempDir();
+            string copyPath = Path.Combine(Svn.TempDir(), "copy path");
+            string repo = Repository();
+            Svn.Run("svn", "mkdir", repo + "NotFlat", "-m", Svn.Message);
 
-            string output = Svn.Output(() => Success(NewPackagesVersion.checkVersionExistence(Slashed(Repository()), "7.8", "1.0", copyPath, "u", "p")));
+            string output = Svn.Output(() => Success(NewPackagesVersion.checkVersionExistence(Slashed(repo), "7.8", "1.0", copyPath, "u", "p")));
 
             string warning = Assert.Single(output.Split('\n'), line => line.StartsWith("[WARNING]"));
             Assert.EndsWith("PkgA/branches/1.0 contains version 7.9", warning);
+            Assert.Contains("[ERROR] svn: E170000: URL '" + repo + "NotFlat/branches/1.0' doesn't exist", output);
             Assert.False(Directory.Exists(Path.Combine(copyPath, "TempPackagePath")));
         }
 
         [Fact]
         public void CheckNoResourcePackagesListsTheVersionBranchesWithoutResources()
         {
-            Assert.Equal("Packages without resources:\n PkgB/", Success(NewPackagesVersion.checkNoResourcePackages(Slashed(Repository()), "1.0", "u", "p")));
+            string commands = Svn.CommandLines(() => Assert.Equal("Packages without resources:\n PkgB/", Success(NewPackagesVersion.checkNoResourcePackages(Slashed(Repository()), "1.0", "u", "pass-7431"))));
+
+            Assert.Contains("info", commands);
+            Assert.DoesNotContain("pass-7431", commands);
         }
 
         [Fact]

@@ -30,9 +30,11 @@ namespace Tests
             string noCulture = Write("resource.xml", "\t<Item Name=\"Empty\" Value=\"\" />\n\t<Item Name=\"Caption\" Value=\"Text\" />\n");
             string allEmpty = Write("resource.ru-RU.xml", "\t<Item Name=\"Empty\" Value=\"\" />\n");
             string before = File.ReadAllText(allEmpty);
+            string broken = Write("resource.de-DE.xml", "\t<Item Name=\"Broken\"");
 
             Assert.False(ResourcePackageRebuilder.ResourcePackageRebuilder.Rebuild(noCulture));
             Assert.True(ResourcePackageRebuilder.ResourcePackageRebuilder.Rebuild(allEmpty));
+            Assert.False(ResourcePackageRebuilder.ResourcePackageRebuilder.Rebuild(broken));
 
             Assert.Contains("Name=\"Empty\"", File.ReadAllText(noCulture));
             Assert.Equal(before, File.ReadAllText(allEmpty));

@@ -76,6 +76,24 @@ namespace Tests
             return FileSystem.ExistentPath<FileSystem.FileSystemPath>.NewExistentPath(new FileSystem.FileSystemPath(path));
         }
 
+        /// <summary>The svn command lines that the action runs, logged by an svn put first on PATH.</summary>
+        public static string CommandLines(Action action)
+        {
+            string dir = TempDir(), svn = Path.Combine(dir, "svn"), path = Environment.GetEnvironmentVariable("PATH");
+            File.WriteAllText(svn, "#!/bin/sh\necho \"$*\" >> " + dir + "/log\nexec " + Run("sh", "-c", "command -v svn").Trim() + " \"$@\"\n");
+            File.SetUnixFileMode(svn, UnixFileMode.UserRead | UnixFileMode.UserExecute);
+            Environment.SetEnvironmentVariable("PATH", dir + ":" + path);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATH", path);
+            }
+            return File.ReadAllText(Path.Combine(dir, "log"));
+        }
+
         /// <summary>What the action prints on the console.</summary>
         public static string Output(Action action)
         {

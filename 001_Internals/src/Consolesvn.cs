@@ -60,7 +60,7 @@ public static class ConsoleSvn
   }
 
   [Microsoft.FSharp.Core.CompilationArgumentCounts(new int[] { 1, 1 })]
-  public static Common.OperationResult<string> executeSvn(string command, Microsoft.FSharp.Collections.FSharpList<string> args)
+  public static Common.OperationResult<string> executeSvn(string command, Microsoft.FSharp.Collections.FSharpList<string> args, string input = "")
   {
     try
     {
@@ -81,26 +81,32 @@ public static class ConsoleSvn
 
       ProcessStartInfo processInfo =
          new ProcessStartInfo("svn", svnArguments);
-      // Both streams must be redirected for the reads below, and that requires UseShellExecute to
-      // be false.
+      // The streams must be redirected for the input and the reads below, and that requires
+      // UseShellExecute to be false.
+      processInfo.RedirectStandardInput = true;
       processInfo.RedirectStandardOutput = true;
       processInfo.RedirectStandardError = true;
       processInfo.UseShellExecute = false;
       processInfo.CreateNoWindow = true;
 
-      Process process = new Process();
+      using Process process = new Process();
       process.StartInfo = processInfo;
       bool processStarted = process.Start();
-      // Stdout is read to the end before stderr. If svn fills the stderr pipe buffer while stdout
-      // is still open, both processes wait on each other and this call hangs.
+      // The input, such as a password for --password-from-stdin, goes through stdin rather than
+      // the command line, which other users can see.
+      process.StandardInput.Write(input);
+      process.StandardInput.Close();
+      // Stderr is read in the background while stdout is read to the end, so svn never waits on
+      // a full pipe.
+      var error = process.StandardError.ReadToEndAsync();
       var output = process.StandardOutput.ReadToEnd();
-      var error = process.StandardError.ReadToEnd();
-      // The exit code is never checked; the outcome depends only on whether stderr had any text.
-      if (error.Length == 0)
+      process.WaitForExit();
+      // The exit code decides the outcome; svn may print a warning on stderr and still succeed.
+      if (process.ExitCode == 0)
       {
         return Common.OperationResult<string>.NewSuccess(output);
       }
-      return Common.OperationResult<string>.NewFail(error);
+      return Common.OperationResult<string>.NewFail(error.Result);
     }
     catch (Exception ex)
     {
@@ -134,7 +140,7 @@ public static class ConsoleSvn
   public static Common.OperationResult<string> authenticate(Uri repositoryUri, string user, string password)
   {
     return ConsoleSvn.executeSvn("info", Microsoft.FSharp.Collections.ListModule.OfArray(new[] {
-      quoteArgument(repositoryUri.ToString()), "--username", quoteArgument(user), "--password", quoteArgument(password) }));
+      quoteArgument(repositoryUri.ToString()), "--username", quoteArgument(user), "--password-from-stdin" }), password);
   }
 
   [Microsoft.FSharp.Core.CompilationArgumentCounts(new int[] { 1, 1, 1 })]

@@ -49,14 +49,15 @@ public static partial class NewPackagesVersion
         }), operationResult);
     }
 
-    internal static void checkoutSvn(string copyPath, Uri sourcePath)
+    internal static bool checkoutSvn(string copyPath, Uri sourcePath)
     {
-        Common.OperationResult<string> operationResult = ConsoleSvn.executeSvn("checkout", Microsoft.FSharp.Collections.FSharpList<string>.Cons(sourcePath.ToString(), Microsoft.FSharp.Collections.FSharpList<string>.Cons(copyPath, Microsoft.FSharp.Collections.FSharpList<string>.Empty)));
+        Common.OperationResult<string> operationResult = ConsoleSvn.checkout(sourcePath, new FileSystem.FileSystemPath(copyPath));
         NewPackagesVersion.handleSvnOperationResult<string>(FuncConvert.ToFSharpFunc<string, Unit>(delegate(string output)
         {
             Common.printfn<string>(new PrintfFormat<FSharpFunc<string, string>, Unit, string, string, string>("%s - checkout"), sourcePath.ToString());
             return null;
         }), operationResult);
+        return operationResult.IsSuccess;
     }
 
     internal static void commitSvn(string copyPath, FileSystem.ExistentPath<FileSystem.FileSystemPath> commentFilePath)
@@ -148,10 +149,11 @@ public static partial class NewPackagesVersion
         // starts from an empty folder.
         NewPackagesVersion.deleteDir(tempPath);
         DirectoryInfo directoryInfo = Directory.CreateDirectory(tempPath);
-        NewPackagesVersion.checkoutSvn(tempPath, sourcePath);
-        // The action receives the descriptor path, then the working copy folder. If the action
-        // throws, the temporary folder is left behind until the next call clears it.
-        action.Invoke(descriptorPath).Invoke(tempPath);
+        // The action receives the descriptor path, then the working copy folder, and runs only
+        // after a successful checkout. If the action throws, the temporary folder is left behind
+        // until the next call clears it.
+        if (NewPackagesVersion.checkoutSvn(tempPath, sourcePath))
+            action.Invoke(descriptorPath).Invoke(tempPath);
         NewPackagesVersion.deleteDir(tempPath);
     }
 
@@ -163,8 +165,9 @@ public static partial class NewPackagesVersion
             {
                 // Existing PackageVersion entries are removed before new ones are inserted.
                 // Without this step, a rerun for the same version would leave duplicate keys
-                // beside every Name.
-                VersionDeleter.removeVersion("PackageVersion", descriptorPath);
+                // beside every Name. Insertion needs a DependsOn array, and so does the removal.
+                if (Regex.IsMatch(File.ReadAllText(descriptorPath), "DependsOn\"\\s*:\\s*\\["))
+                    VersionDeleter.removeVersion("PackageVersion", descriptorPath);
                 NewPackagesVersion.addDependenciesVersions(version, descriptorPath);
                 // The commit covers the whole temporary working copy, so any other change left in
                 // that folder is committed too.
@@ -360,9 +363,10 @@ public static partial class NewPackagesVersion
                     ConsoleSvn.SvnComment comment = ConsoleSvn.SvnComment.NewFileComment(commentFile);
                     FSharpFunc<Uri, Unit> deleteDirectory = FuncConvert.ToFSharpFunc<Uri, Unit>(delegate(Uri dirUri)
                     {
-                        // The deletion result is discarded, so failed deletes are not reported in
-                        // the returned message.
+                        // A failed delete is printed as an [ERROR] line; the returned message does
+                        // not report it.
                         Common.OperationResult<string> deleteResult = ConsoleSvn.deleteServerDir(comment, NewPackagesVersion.printUriDeletion(dirUri));
+                        NewPackagesVersion.handleSvnOperationResult<string>(FuncConvert.ToFSharpFunc<string, Unit>(output => null), deleteResult);
                         return null;
                     });
                     ListModule.Iterate<Uri>(deleteDirectory, versionPaths);

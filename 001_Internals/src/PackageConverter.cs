@@ -44,26 +44,30 @@ public static partial class PackageConverter {
             // Arguments are joined with spaces as given, so each caller must quote its own values;
             // commitMessage is passed without quoting here.
             var allArgs = args.Aggregate("", (x, y) => x + " " + y);
-            string svnArgs = String.Format("--non-interactive --username {0} --password {1} {2} {3}", quoteArgument(Credentials.Item1), quoteArgument(Credentials.Item2), command, allArgs);
+            // The password goes through stdin, as the command line is visible to other users.
+            string svnArgs = String.Format("--non-interactive --username {0} --password-from-stdin {1} {2}", quoteArgument(Credentials.Item1), command, allArgs);
             var procStartInfo = new ProcessStartInfo("svn", svnArgs)
             {
+                RedirectStandardInput = true,
                 RedirectStandardOutput = true,
                 RedirectStandardError = true,
                 UseShellExecute = false,
                 CreateNoWindow = true
             };
 
-            var proc = new Process() { StartInfo = procStartInfo };
+            using var proc = new Process() { StartInfo = procStartInfo };
             proc.Start();
-            // Stdout is read to the end before stderr. A child that fills the stderr pipe while
-            // stdout is still open can block both processes.
+            proc.StandardInput.Write(Credentials.Item2);
+            proc.StandardInput.Close();
+            // Stderr is read in the background while stdout is read to the end, so the child never
+            // waits on a full pipe.
+            var resultError = proc.StandardError.ReadToEndAsync();
             var result = proc.StandardOutput.ReadToEnd();
-            var resultError = proc.StandardError.ReadToEnd();
-            // Any text on stderr counts as failure, even when the client exits normally. The exit
-            // code is never checked.
-            return resultError.Length == 0
+            proc.WaitForExit();
+            // The exit code decides the outcome; a warning on stderr alone is no failure.
+            return proc.ExitCode == 0
                 ? Common.OperationResult<string>.NewSuccess(result)
-                : Common.OperationResult<string>.NewFail(resultError);
+                : Common.OperationResult<string>.NewFail(resultError.Result);
 
         }
         catch (Exception e) {

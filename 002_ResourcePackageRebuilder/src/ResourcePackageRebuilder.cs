@@ -68,7 +68,7 @@ namespace ResourcePackageRebuilder
 					}
 				}
 				// When every entry is empty, including when there are none, the file is left
-				// unsaved and true is returned, the same result as any exception below.
+				// unsaved and true is returned; an exception below returns false.
 				if (removeIndexes.Count == package.RootGroup.Items.Count) {
 					return true;
 				}
@@ -82,7 +82,7 @@ namespace ResourcePackageRebuilder
 				SaveResoursePackage(package, path);
 				return false;
 			} catch (Exception) {
-				return true;
+				return false;
 			}
 		}
 		private static ResourcePackage GetResoursePackage(string resourceXml)

@@ -17,11 +17,9 @@ namespace Internals
             DefaultPair = new global::System.Tuple<string, string>("", "");
             // The format "-m \"%s\"" wraps the message in double quotes so a multi-word note stays
             // one argument; a quote inside the note would not be escaped.
-            global::Microsoft.FSharp.Core.FSharpFunc<string, string> b = global::Microsoft.FSharp.Core.ExtraTopLevelOperators.PrintFormatToString<global::Microsoft.FSharp.Core.FSharpFunc<string, string>>(new global::Microsoft.FSharp.Core.PrintfFormat<global::Microsoft.FSharp.Core.FSharpFunc<string, string>, global::Microsoft.FSharp.Core.Unit, string, string, string>("-m \"%s\""));
-            string c = "Перевод на плоскую структуру";
-            // With the note above this yields -m "Перевод на плоскую структуру".
-            string f = b.Invoke(c);
-            MessageArgument = f;
+            global::Microsoft.FSharp.Core.FSharpFunc<string, string> messageFormat = global::Microsoft.FSharp.Core.ExtraTopLevelOperators.PrintFormatToString<global::Microsoft.FSharp.Core.FSharpFunc<string, string>>(new global::Microsoft.FSharp.Core.PrintfFormat<global::Microsoft.FSharp.Core.FSharpFunc<string, string>, global::Microsoft.FSharp.Core.Unit, string, string, string>("-m \"%s\""));
+            // This yields -m "Перевод на плоскую структуру".
+            MessageArgument = messageFormat.Invoke("Перевод на плоскую структуру");
         }
     }
 }

@@ -21,12 +21,9 @@ namespace Internals
         internal static int ParserInitializationFlag;
         static OperationParsers()
         {
-            FSharpFunc<Operation, FSharpList<Params>> b = new j();
-            FSharpOption<FSharpFunc<string, string>> c = FSharpOption<FSharpFunc<string, string>>.Some(HelpText.formater);
             // The usage formatter is passed wrapped in Some, so an unknown operation can be
             // reported with the full usage text instead of a bare error.
-            k f = new k(b, c);
-            ParseOperation = f;
+            ParseOperation = new OperationParser(new OperationParameters(), FSharpOption<FSharpFunc<string, string>>.Some(HelpText.formater));
         }
     }
 
@@ -34,7 +31,7 @@ namespace Internals
     /// The options each operation requires, as the usage text lists them.
     /// </summary>
     [Serializable]
-    internal class j : FSharpFunc<Operation, FSharpList<Params>>
+    internal class OperationParameters : FSharpFunc<Operation, FSharpList<Params>>
     {
         public override FSharpList<Params> Invoke(Operation operation)
         {
@@ -45,22 +42,22 @@ namespace Internals
     }
 
     [Serializable]
-    internal class k : FSharpFunc<string[], OperationResult<Tuple<Operation, FSharpList<Tuple<Params, string>>>>>
+    internal class OperationParser : FSharpFunc<string[], OperationResult<Tuple<Operation, FSharpList<Tuple<Params, string>>>>>
     {
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        public FSharpFunc<Operation, FSharpList<Params>> b;
+        public FSharpFunc<Operation, FSharpList<Params>> operationParameters;
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        public FSharpOption<FSharpFunc<string, string>> c;
+        public FSharpOption<FSharpFunc<string, string>> helpText;
 
-        internal k(FSharpFunc<Operation, FSharpList<Params>> b, FSharpOption<FSharpFunc<string, string>> c)
+        internal OperationParser(FSharpFunc<Operation, FSharpList<Params>> operationParameters, FSharpOption<FSharpFunc<string, string>> helpText)
         {
-            this.b = b;
-            this.c = c;
+            this.operationParameters = operationParameters;
+            this.helpText = helpText;
         }
 
         public override OperationResult<Tuple<Operation, FSharpList<Tuple<Params, string>>>> Invoke(string[] argv)
         {
-            return ArgParsing.parsing(b, c, argv);
+            return ArgParsing.parsing(operationParameters, helpText, argv);
         }
     }
 

@@ -16,9 +16,7 @@ namespace Internals {
       /// read.
       /// </summary>
       static SharedOperationState() {
-         global::Common.OperationResutBuilder operationRestBuilder;
-         operationRestBuilder = new global::Common.OperationResutBuilder();
-         Internals.SharedOperationState.SharedBuilder = operationRestBuilder;
+         Internals.SharedOperationState.SharedBuilder = new global::Common.OperationResutBuilder();
       }
    }
 }

@@ -11,11 +11,10 @@ public static partial class PackagesVersion
   /// </summary>
   internal static void printFailedResult(Common.OperationResult<string> result)
   {
-    var opRes = result;
-    if (!(opRes is Common.OperationResult<string>.Fail))
+    if (!(result is Common.OperationResult<string>.Fail))
       return;
 
-    var errStr = ((Common.OperationResult<string>.Fail) opRes).item;
+    var errStr = ((Common.OperationResult<string>.Fail) result).item;
     Common.printfn<string>(new PrintfFormat<FSharpFunc<string, string>, Unit, string, string, string>("[ERROR]: %s"), errStr);
   }
 
@@ -41,18 +40,16 @@ public static partial class PackagesVersion
   {
     // The trailing slash matters because BranchTargetMapper appends relative sub-paths to this
     // URI.
-    var opres1 = Uris.ensureTrailingEndSlash(repositoryUri);
-    var repoUri = opres1.item;
+    var repoUri = Uris.ensureTrailingEndSlash(repositoryUri).item;
 
     // The destination needs a trailing slash too, since each package folder name is appended to it
     // as a plain string.
-    var desPath2 = FileSystem.ensureTrailingEndSlash(copyPath);
+    var destPath = FileSystem.ensureTrailingEndSlash(copyPath);
     var op = Common.ResultBuilder;
 
     // Delay postpones the work until the builder runs it, so nothing touches the repository until
     // then. The chain is authenticate, then list subfolders, then download each one.
-    var _arg1 = op.Delay<Common.OperationResult<string>>((FSharpFunc<Unit, Common.OperationResult<string>>) new PackagesVersion.AuthenticatingStep(downloadFn, version, user, password, repoUri, desPath2, op));
-    return _arg1;
+    return op.Delay<Common.OperationResult<string>>(new PackagesVersion.AuthenticatingStep(downloadFn, version, user, password, repoUri, destPath, op));
   }
 
   /// <summary>
@@ -102,9 +99,9 @@ public static partial class PackagesVersion
   }
 
   [Serializable]
-  internal class DeletionPrinter : FSharpFunc<Tuple<Uri, FileSystem.ExistentPath<FileSystem.FileSystemPath>>, Tuple<Uri, FileSystem.ExistentPath<FileSystem.FileSystemPath>>>
+  internal class UriPrinter : FSharpFunc<Tuple<Uri, FileSystem.ExistentPath<FileSystem.FileSystemPath>>, Tuple<Uri, FileSystem.ExistentPath<FileSystem.FileSystemPath>>>
   {
-    internal DeletionPrinter()
+    internal UriPrinter()
     {
     }
 
@@ -114,9 +111,7 @@ public static partial class PackagesVersion
     /// </summary>
     public override Tuple<Uri, FileSystem.ExistentPath<FileSystem.FileSystemPath>> Invoke(Tuple<Uri, FileSystem.ExistentPath<FileSystem.FileSystemPath>> tupledArg)
     {
-      var uri = tupledArg.Item1;
-      var destPath1 = tupledArg.Item2;
-      return PackagesVersion.printUriDeletion<FileSystem.ExistentPath<FileSystem.FileSystemPath>>(uri, destPath1);
+      return PackagesVersion.printUriDeletion<FileSystem.ExistentPath<FileSystem.FileSystemPath>>(tupledArg.Item1, tupledArg.Item2);
     }
   }
 
@@ -133,9 +128,7 @@ public static partial class PackagesVersion
 
     public override Common.OperationResult<string> Invoke(Tuple<Uri, FileSystem.ExistentPath<FileSystem.FileSystemPath>> tupledArg)
     {
-      var uri = tupledArg.Item1;
-      var destPath1 = tupledArg.Item2;
-      return Common.uncurry2<Uri, FileSystem.ExistentPath<FileSystem.FileSystemPath>, Common.OperationResult<string>>(this.f, uri, destPath1);
+      return Common.uncurry2<Uri, FileSystem.ExistentPath<FileSystem.FileSystemPath>, Common.OperationResult<string>>(this.f, tupledArg.Item1, tupledArg.Item2);
     }
   }
 
@@ -218,14 +211,13 @@ public static partial class PackagesVersion
     /// Every subfolder is tried even if some fail. Failures are printed, not propagated, and the
     /// result is always a success carrying the version message.
     /// </summary>
-    public override Common.OperationResult<string> Invoke(FSharpList<string> _arg2)
+    public override Common.OperationResult<string> Invoke(FSharpList<string> subDirList)
     {
-      var subDirList = _arg2;
-      var pathUriAndCopyPathList = ListModule.Map<string, Tuple<Uri, FileSystem.ExistentPath<FileSystem.FileSystemPath>>>((FSharpFunc<string, Tuple<Uri, FileSystem.ExistentPath<FileSystem.FileSystemPath>>>) new PackagesVersion.BranchTargetMapper(this.version, this.repoUri, this.destPath), subDirList);
+      var pathUriAndCopyPathList = ListModule.Map<string, Tuple<Uri, FileSystem.ExistentPath<FileSystem.FileSystemPath>>>(new PackagesVersion.BranchTargetMapper(this.version, this.repoUri, this.destPath), subDirList);
 
-      FSharpFunc<Tuple<Uri, FileSystem.ExistentPath<FileSystem.FileSystemPath>>, Common.OperationResult<string>> f1 = new PackagesVersion.DownloadPipeline((FSharpFunc<Tuple<Uri, FileSystem.ExistentPath<FileSystem.FileSystemPath>>, Tuple<Uri, FileSystem.ExistentPath<FileSystem.FileSystemPath>>>) new PackagesVersion.DeletionPrinter(), (FSharpFunc<Tuple<Uri, FileSystem.ExistentPath<FileSystem.FileSystemPath>>, Common.OperationResult<string>>) new PackagesVersion.DownloadUncurrier(this.downloadFn));
+      FSharpFunc<Tuple<Uri, FileSystem.ExistentPath<FileSystem.FileSystemPath>>, Common.OperationResult<string>> f1 = new PackagesVersion.DownloadPipeline(new PackagesVersion.UriPrinter(), new PackagesVersion.DownloadUncurrier(this.downloadFn));
 
-      FSharpFunc<Tuple<Uri, FileSystem.ExistentPath<FileSystem.FileSystemPath>>, Unit> action = (FSharpFunc<Tuple<Uri, FileSystem.ExistentPath<FileSystem.FileSystemPath>>, Unit>) new PackagesVersion.DownloadAndPrint(f1, (FSharpFunc<Common.OperationResult<string>, Unit>) new PackagesVersion.FailedResultPrinter());
+      FSharpFunc<Tuple<Uri, FileSystem.ExistentPath<FileSystem.FileSystemPath>>, Unit> action = new PackagesVersion.DownloadAndPrint(f1, new PackagesVersion.FailedResultPrinter());
       ListModule.Iterate<Tuple<Uri, FileSystem.ExistentPath<FileSystem.FileSystemPath>>>(action, pathUriAndCopyPathList);
       // The message is Russian and reads "package version downloaded" plus the version.
       return this.Builder.Return<string>("Выкачана версия пакетов " + this.version);
@@ -254,9 +246,9 @@ public static partial class PackagesVersion
     /// The incoming value is the authentication result, which is ignored. A failed subfolder
     /// listing stops the chain through Bind.
     /// </summary>
-    public override Common.OperationResult<string> Invoke(string _arg1)
+    public override Common.OperationResult<string> Invoke(string authResult)
     {
-      return this.Builder.Bind<FSharpList<string>, string>(ConsoleSvn.getSubFolders(this.repoUri), (FSharpFunc<FSharpList<string>, Common.OperationResult<string>>) new PackagesVersion.VersionFolderDownloader(this.downloadFn, this.version, this.repoUri, this.destPath, this.Builder));
+      return this.Builder.Bind<FSharpList<string>, string>(ConsoleSvn.getSubFolders(this.repoUri), new PackagesVersion.VersionFolderDownloader(this.downloadFn, this.version, this.repoUri, this.destPath, this.Builder));
     }
   }
 
@@ -288,7 +280,7 @@ public static partial class PackagesVersion
     /// </summary>
     public override Common.OperationResult<string> Invoke(Unit unitVar)
     {
-      return this.Builder.Bind<string, string>(ConsoleSvn.authenticate(this.repoUri, this.user, this.password), (FSharpFunc<string, Common.OperationResult<string>>) new PackagesVersion.SubFoldersBinder(this.downloadFn, this.version, this.repoUri, this.destPath, this.Builder));
+      return this.Builder.Bind<string, string>(ConsoleSvn.authenticate(this.repoUri, this.user, this.password), new PackagesVersion.SubFoldersBinder(this.downloadFn, this.version, this.repoUri, this.destPath, this.Builder));
     }
   }
 
@@ -368,10 +360,8 @@ namespace Internals
     /// </summary>
     static PackageHolders()
     {
-      FSharpFunc<Uri, FSharpFunc<FileSystem.ExistentPath<FileSystem.FileSystemPath>, Common.OperationResult<string>>> casVar = new PackagesVersion.CheckoutAction();
-      CheckoutFunction = new PackagesVersion.DownloadPackagesClosure(casVar);
-      FSharpFunc<Uri, FSharpFunc<FileSystem.ExistentPath<FileSystem.FileSystemPath>, Common.OperationResult<string>>> casVar2 = new PackagesVersion.ExportAction();
-      ExportFunction = new PackagesVersion.DownloadPackagesFunction(casVar2);
+      CheckoutFunction = new PackagesVersion.DownloadPackagesClosure(new PackagesVersion.CheckoutAction());
+      ExportFunction = new PackagesVersion.DownloadPackagesFunction(new PackagesVersion.ExportAction());
     }
   }
 }

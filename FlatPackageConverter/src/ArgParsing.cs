@@ -98,9 +98,7 @@ public static class ArgParsing
 
         if (parameter != null)
         {
-            FSharpOption<Common.OperationResult<Tuple<p, string>>> found = parameter;
-            Common.OperationResult<Tuple<p, string>> value = found.Value;
-            return value;
+            return parameter.Value;
         }
         else
         {
@@ -352,9 +350,8 @@ public static class ArgParsing
                 // Any instance that is not Optional reports tag 0, which is Required. The two
                 // nested classes are the only subclasses possible, because the base constructor is
                 // internal.
-                ParameterReqiredness<t> parameterReqiredness = this;
                 int result;
-                if (parameterReqiredness is Optional)
+                if (this is Optional)
                 {
                     result = 1;
                 }
@@ -392,19 +389,13 @@ public static class ArgParsing
                         {
                             ParameterReqiredness<t>.Required required = (ParameterReqiredness<t>.Required)this;
                             ParameterReqiredness<t>.Required required2 = (ParameterReqiredness<t>.Required)obj;
-                            IComparer genericComparer = LanguagePrimitives.GenericComparer;
-                            t item = required.item;
-                            t item2 = required2.item;
-                            return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<t>(genericComparer, item, item2);
+                            return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<t>(LanguagePrimitives.GenericComparer, required.item, required2.item);
                         }
                         else
                         {
                             ParameterReqiredness<t>.Optional optional = (ParameterReqiredness<t>.Optional)this;
                             ParameterReqiredness<t>.Optional optional2 = (ParameterReqiredness<t>.Optional)obj;
-                            IComparer genericComparer2 = LanguagePrimitives.GenericComparer;
-                            t item3 = optional.item;
-                            t item4 = optional2.item;
-                            return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<t>(genericComparer2, item3, item4);
+                            return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<t>(LanguagePrimitives.GenericComparer, optional.item, optional2.item);
                         }
                     }
                     else
@@ -441,7 +432,7 @@ public static class ArgParsing
             ParameterReqiredness<t> parameterReqiredness = (ParameterReqiredness<t>)obj;
             if (this != null)
             {
-                if ((ParameterReqiredness<t>)obj != null)
+                if (parameterReqiredness != null)
                 {
                     if (this.Tag == parameterReqiredness.Tag)
                     {
@@ -449,19 +440,13 @@ public static class ArgParsing
                         {
                             ParameterReqiredness<t>.Required required = (ParameterReqiredness<t>.Required)this;
                             ParameterReqiredness<t>.Required required2 = (ParameterReqiredness<t>.Required)parameterReqiredness;
-                            IComparer comp2 = comp;
-                            t item = required.item;
-                            t item2 = required2.item;
-                            return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<t>(comp2, item, item2);
+                            return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<t>(comp, required.item, required2.item);
                         }
                         else
                         {
                             ParameterReqiredness<t>.Optional optional = (ParameterReqiredness<t>.Optional)this;
                             ParameterReqiredness<t>.Optional optional2 = (ParameterReqiredness<t>.Optional)parameterReqiredness;
-                            IComparer comp3 = comp;
-                            t item3 = optional.item;
-                            t item4 = optional2.item;
-                            return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<t>(comp3, item3, item4);
+                            return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<t>(comp, optional.item, optional2.item);
                         }
                     }
                     else
@@ -474,7 +459,7 @@ public static class ArgParsing
                     return 1;
                 }
             }
-            else if ((ParameterReqiredness<t>)obj != null)
+            else if (parameterReqiredness != null)
             {
                 return -1;
             }
@@ -492,7 +477,7 @@ public static class ArgParsing
         {
             if (this != null)
             {
-                int num = 0;
+                int num;
                 if (this is ParameterReqiredness<t>.Required)
                 {
                     ParameterReqiredness<t>.Required required = (ParameterReqiredness<t>.Required)this;
@@ -534,26 +519,19 @@ public static class ArgParsing
                 ParameterReqiredness<t> parameterReqiredness = obj as ParameterReqiredness<t>;
                 if (parameterReqiredness != null)
                 {
-                    ParameterReqiredness<t> parameterReqiredness2 = parameterReqiredness;
-                    if (this.Tag == parameterReqiredness2.Tag)
+                    if (this.Tag == parameterReqiredness.Tag)
                     {
                         if (this is ParameterReqiredness<t>.Required)
                         {
                             ParameterReqiredness<t>.Required required = (ParameterReqiredness<t>.Required)this;
-                            ParameterReqiredness<t>.Required required2 = (ParameterReqiredness<t>.Required)parameterReqiredness2;
-                            IEqualityComparer comp2 = comp;
-                            t item = required.item;
-                            t item2 = required2.item;
-                            return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<t>(comp2, item, item2);
+                            ParameterReqiredness<t>.Required required2 = (ParameterReqiredness<t>.Required)parameterReqiredness;
+                            return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<t>(comp, required.item, required2.item);
                         }
                         else
                         {
                             ParameterReqiredness<t>.Optional optional = (ParameterReqiredness<t>.Optional)this;
-                            ParameterReqiredness<t>.Optional optional2 = (ParameterReqiredness<t>.Optional)parameterReqiredness2;
-                            IEqualityComparer comp3 = comp;
-                            t item3 = optional.item;
-                            t item4 = optional2.item;
-                            return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<t>(comp3, item3, item4);
+                            ParameterReqiredness<t>.Optional optional2 = (ParameterReqiredness<t>.Optional)parameterReqiredness;
+                            return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<t>(comp, optional.item, optional2.item);
                         }
                     }
                     else
@@ -588,17 +566,13 @@ public static class ArgParsing
                         {
                             ParameterReqiredness<t>.Required required = (ParameterReqiredness<t>.Required)this;
                             ParameterReqiredness<t>.Required required2 = (ParameterReqiredness<t>.Required)obj;
-                            t item = required.item;
-                            t item2 = required2.item;
-                            return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<t>(item, item2);
+                            return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<t>(required.item, required2.item);
                         }
                         else
                         {
                             ParameterReqiredness<t>.Optional optional = (ParameterReqiredness<t>.Optional)this;
                             ParameterReqiredness<t>.Optional optional2 = (ParameterReqiredness<t>.Optional)obj;
-                            t item3 = optional.item;
-                            t item4 = optional2.item;
-                            return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<t>(item3, item4);
+                            return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<t>(optional.item, optional2.item);
                         }
                     }
                     else

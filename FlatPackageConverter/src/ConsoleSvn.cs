@@ -70,14 +70,14 @@ public static class ConsoleSvn
       // starts with a space. Example: ["a"; "b"] gives " a b".
       string argString = Microsoft.FSharp.Collections.ListModule.Fold<string, string>(new ComposeFunctions(appendSpace, new ConcatFunction()), "", args);
 
-      Microsoft.FSharp.Core.FSharpFunc<string, Microsoft.FSharp.Core.FSharpFunc<string, string>> fun =
+      Microsoft.FSharp.Core.FSharpFunc<string, Microsoft.FSharp.Core.FSharpFunc<string, string>> svnArgumentsFormat =
         Microsoft.FSharp.Core.ExtraTopLevelOperators.PrintFormatToString<Microsoft.FSharp.Core.FSharpFunc<string, Microsoft.FSharp.Core.FSharpFunc<string, string>>>(
           new Microsoft.FSharp.Core.PrintfFormat<Microsoft.FSharp.Core.FSharpFunc<string, Microsoft.FSharp.Core.FSharpFunc<string, string>>, Microsoft.FSharp.Core.Unit, string, string, Tuple<string, string>>("--non-interactive %s %s"));
 
       // The final line has two spaces between command and first argument, which the command-line
       // parser ignores. Example: "--non-interactive checkout  \"url\" \"dir\"".
       var svnArguments =
-        Microsoft.FSharp.Core.FSharpFunc<string, string>.InvokeFast<string>(new CurriedWrapper(fun), command, argString);
+        Microsoft.FSharp.Core.FSharpFunc<string, string>.InvokeFast<string>(new CurriedWrapper(svnArgumentsFormat), command, argString);
 
       ProcessStartInfo processInfo =
          new ProcessStartInfo("svn", svnArguments);
@@ -91,7 +91,7 @@ public static class ConsoleSvn
 
       using Process process = new Process();
       process.StartInfo = processInfo;
-      bool processStarted = process.Start();
+      process.Start();
       // The input, such as a password for --password-from-stdin, goes through stdin rather than
       // the command line, which other users can see.
       process.StandardInput.Write(input);
@@ -246,9 +246,7 @@ public static class ConsoleSvn
       [DebuggerNonUserCode]
       get
       {
-        var _obj = this;
-
-        return _obj is SvnComment.FileComment
+        return this is SvnComment.FileComment
           ? 1
           : 0;
       }
@@ -288,13 +286,7 @@ public static class ConsoleSvn
 
           var otherFileComment = (SvnComment.FileComment)obj;
 
-          IComparer comparer = Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer;
-
-          ExistentPath<FileSystemPath> x = thisFileComment.item;
-
-          ExistentPath<FileSystemPath> y = otherFileComment.item;
-
-          return x.CompareTo((object)y, comparer);
+          return thisFileComment.item.CompareTo(otherFileComment.item, Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer);
         }
 
         // Tags are only 0 or 1, so the difference cannot overflow.
@@ -338,11 +330,7 @@ public static class ConsoleSvn
 
           var otherFileComment = (SvnComment.FileComment)other;
 
-          ExistentPath<FileSystemPath> x = thisFileComment.item;
-
-          ExistentPath<FileSystemPath> y = otherFileComment.item;
-
-          return x.CompareTo((object)y, comp);
+          return thisFileComment.item.CompareTo(otherFileComment.item, comp);
         }
 
         return thisTag - otherTag;
@@ -358,7 +346,7 @@ public static class ConsoleSvn
     /// </summary>
     public int GetHashCode(IEqualityComparer comp)
     {
-      int hashCode = 0;
+      int hashCode;
 
       if (this is SvnComment.StringComment)
       {
@@ -415,11 +403,7 @@ public static class ConsoleSvn
 
           var otherFileComment = (SvnComment.FileComment)other;
 
-          ExistentPath<FileSystemPath> x = thisFileComment.item;
-
-          ExistentPath<FileSystemPath> y = otherFileComment.item;
-
-          return x.Equals((object)y, comp);
+          return thisFileComment.item.Equals(otherFileComment.item, comp);
         }
 
         return false;
@@ -465,11 +449,11 @@ public static class ConsoleSvn
     /// </summary>
     public sealed override bool Equals(object obj)
     {
-      var _obj = obj as SvnComment;
+      var other = obj as SvnComment;
 
-      if (_obj != null)
+      if (other != null)
       {
-        return this.Equals(_obj);
+        return this.Equals(other);
       }
 
       return false;
@@ -685,8 +669,7 @@ public static class ConsoleSvn
     /// </summary>
     public override Microsoft.FSharp.Core.FSharpFunc<string, string> Invoke(string value)
     {
-      Microsoft.FSharp.Core.FSharpFunc<string, string> inner = this.Outer.Invoke(value);
-      return new ForwardInvoker(inner);
+      return new ForwardInvoker(this.Outer.Invoke(value));
     }
   }
 

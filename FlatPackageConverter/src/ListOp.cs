@@ -31,8 +31,7 @@ public static class ListOp {
         // still returned instead of being turned into success.
         if ((state.Item2 is Common.OperationResult<Unit>.Fail)) {
           Common.OperationResult<Unit>.Fail failure = ((Common.OperationResult<Unit>.Fail)(state.Item2));
-          string x = failure.item;
-          return Common.OperationResult<Unit>.NewFail(x);
+          return Common.OperationResult<Unit>.NewFail(failure.item);
         }
         else {
           // A null tail marks the empty list; an empty input list yields success without calling
@@ -42,13 +41,10 @@ public static class ListOp {
           }
           else {
             FSharpList<a> current = state.Item1;
-            FSharpList<a> xs = current.TailOrNull;
-            a head = current.HeadOrDefault;
-            FSharpList<a> rest = xs;
             // Each item's result replaces the previous one, so only the latest step decides
             // whether the loop stops.
-            result = this.action.Invoke(head);
-            list = rest;
+            result = this.action.Invoke(current.HeadOrDefault);
+            list = current.TailOrNull;
           }
         }
       }

@@ -16,7 +16,6 @@ public static partial class NewPackagesVersion
     /// </summary>
     internal static void handleSvnOperationResult<T>(FSharpFunc<T, Unit> successAction, Common.OperationResult<T> operationResult)
     {
-        T value;
         if (operationResult.IsFail)
         {
             string item = ((Common.OperationResult<T>.Fail)operationResult).item;
@@ -24,8 +23,7 @@ public static partial class NewPackagesVersion
         }
         else
         {
-            value = ((Common.OperationResult<T>.Success)operationResult).item;
-            successAction.Invoke(value);
+            successAction.Invoke(((Common.OperationResult<T>.Success)operationResult).item);
         }
     }
 
@@ -148,7 +146,7 @@ public static partial class NewPackagesVersion
         // Any working copy left over from an interrupted run is removed first so the checkout
         // starts from an empty folder.
         NewPackagesVersion.deleteDir(tempPath);
-        DirectoryInfo directoryInfo = Directory.CreateDirectory(tempPath);
+        Directory.CreateDirectory(tempPath);
         // The action receives the descriptor path, then the working copy folder, and runs only
         // after a successful checkout. If the action throws, the temporary folder is left behind
         // until the next call clears it.
@@ -189,12 +187,11 @@ public static partial class NewPackagesVersion
         {
             foundVersion = "";
         }
-        string value = foundVersion;
         // A warning is printed only when the pattern actually matched and its value differs. A
         // descriptor with no PackageVersion produces no output.
-        if (versionMatch.Success && !string.Equals(value, version))
+        if (versionMatch.Success && !string.Equals(foundVersion, version))
         {
-            Common.printfn2<string, string>(new PrintfFormat<FSharpFunc<string, FSharpFunc<string, string>>, Unit, string, string, Tuple<string, string>>("[WARNING] %s contains version %s"), sourcePath.ToString(), value);
+            Common.printfn2<string, string>(new PrintfFormat<FSharpFunc<string, FSharpFunc<string, string>>, Unit, string, string, Tuple<string, string>>("[WARNING] %s contains version %s"), sourcePath.ToString(), foundVersion);
         }
     }
 
@@ -280,9 +277,9 @@ public static partial class NewPackagesVersion
         return PSeqModule.toList<Uri>(versionPaths);
     }
 
-    public static Common.OperationResult<string> copyPackagesToNewVersionInSvn(Uris.SlashedUri _arg1, string revision, string version, string user, string password, string sourceVersion, FileSystem.ExistentPath<FileSystem.FileSystemPath> commentFilePath)
+    public static Common.OperationResult<string> copyPackagesToNewVersionInSvn(Uris.SlashedUri slashedRepoUri, string revision, string version, string user, string password, string sourceVersion, FileSystem.ExistentPath<FileSystem.FileSystemPath> commentFilePath)
     {
-        Uri repoUri = _arg1.item;
+        Uri repoUri = slashedRepoUri.item;
         Common.OperationResutBuilder builder = Common.ResultBuilder;
         return builder.Delay<Common.OperationResult<string>>(FuncConvert.ToFSharpFunc<Unit, Common.OperationResult<string>>(delegate(Unit unitVar)
         {
@@ -318,9 +315,9 @@ public static partial class NewPackagesVersion
         }));
     }
 
-    public static Common.OperationResult<string> setVersionToDependencies(Uris.SlashedUri _arg1, string copyPath, string version, string user, string password, FileSystem.ExistentPath<FileSystem.FileSystemPath> commentFilePath)
+    public static Common.OperationResult<string> setVersionToDependencies(Uris.SlashedUri slashedRepoUri, string copyPath, string version, string user, string password, FileSystem.ExistentPath<FileSystem.FileSystemPath> commentFilePath)
     {
-        Uri repoUri = _arg1.item;
+        Uri repoUri = slashedRepoUri.item;
         Common.OperationResutBuilder builder = Common.ResultBuilder;
         return builder.Delay<Common.OperationResult<string>>(FuncConvert.ToFSharpFunc<Unit, Common.OperationResult<string>>(delegate(Unit unitVar)
         {
@@ -349,9 +346,9 @@ public static partial class NewPackagesVersion
         return uri;
     }
 
-    public static Common.OperationResult<string> deleteVersion(Uris.SlashedUri _arg1, string version, string user, string password, FileSystem.ExistentPath<FileSystem.FileSystemPath> commentFile)
+    public static Common.OperationResult<string> deleteVersion(Uris.SlashedUri slashedRepoUri, string version, string user, string password, FileSystem.ExistentPath<FileSystem.FileSystemPath> commentFile)
     {
-        Uri repoUri = _arg1.item;
+        Uri repoUri = slashedRepoUri.item;
         Common.OperationResutBuilder builder = Common.ResultBuilder;
         return builder.Delay<Common.OperationResult<string>>(FuncConvert.ToFSharpFunc<Unit, Common.OperationResult<string>>(delegate(Unit unitVar)
         {
@@ -376,9 +373,9 @@ public static partial class NewPackagesVersion
         }));
     }
 
-    public static Common.OperationResult<string> checkVersionExistence(Uris.SlashedUri _arg1, string versionInDescriptor, string packageVersion, string copyPath, string user, string password)
+    public static Common.OperationResult<string> checkVersionExistence(Uris.SlashedUri slashedRepoUri, string versionInDescriptor, string packageVersion, string copyPath, string user, string password)
     {
-        Uri repoUri = _arg1.item;
+        Uri repoUri = slashedRepoUri.item;
         Common.OperationResutBuilder builder = Common.ResultBuilder;
         return builder.Delay<Common.OperationResult<string>>(FuncConvert.ToFSharpFunc<Unit, Common.OperationResult<string>>(delegate(Unit unitVar)
         {
@@ -401,9 +398,9 @@ public static partial class NewPackagesVersion
         }));
     }
 
-    public static Common.OperationResult<string> checkNoResourcePackages(Uris.SlashedUri _arg1, string version, string user, string password)
+    public static Common.OperationResult<string> checkNoResourcePackages(Uris.SlashedUri slashedRepoUri, string version, string user, string password)
     {
-        Uri repoUri = _arg1.item;
+        Uri repoUri = slashedRepoUri.item;
         Common.OperationResutBuilder builder = Common.ResultBuilder;
         return builder.Delay<Common.OperationResult<string>>(FuncConvert.ToFSharpFunc<Unit, Common.OperationResult<string>>(delegate(Unit unitVar)
         {

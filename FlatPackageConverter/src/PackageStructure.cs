@@ -150,11 +150,10 @@ public static partial class PackageStructure
         {
             get
             {
-                var _this = this;
                 // Tag values must match the UnionCase indices: PackageRoot 0, SchemaRoot 1,
                 // AllSchemasRoot 2. Any other subclass reports 0.
-                if (_this is AllSchemasRoot) return 2;
-                else if (_this is SchemaRoot) return 1;
+                if (this is AllSchemasRoot) return 2;
+                else if (this is SchemaRoot) return 1;
                 else return 0;
             }
         }

@@ -23,17 +23,15 @@ public static class SvnPackages
     {
       // Entries from the listing carry a trailing slash, so "1.2" is compared as "1.2/"; without
       // it no folder would ever match.
-      string folderName2 = folderName + "/";
-      Common.printfn<string>(new PrintfFormat<FSharpFunc<string, string>, Unit, string, string, string>("\r\n[-->] %s"), folderName2);
+      string slashedFolderName = folderName + "/";
+      Common.printfn<string>(new PrintfFormat<FSharpFunc<string, string>, Unit, string, string, string>("\r\n[-->] %s"), slashedFolderName);
       Common.OperationResult<FSharpList<string>> folders = ConsoleSvn.getSubFolders(pathCreator.Invoke(baseUri).Invoke(subPath));
       if (folders is Common.OperationResult<FSharpList<string>>.Fail)
         return failValue;
       FSharpList<string> item = ((Common.OperationResult<FSharpList<string>>.Success)folders).item;
-      string folderName3 = folderName2;
       // Matching is exact and case-sensitive through string.Equals, so "Branch/" and "branch/"
       // differ.
-      bool isPartOf = ListModule.Exists<string>((FSharpFunc<string, bool>)new SvnPackages.StringEquals(folderName3), item);
-      return isPartOf;
+      return ListModule.Exists<string>(new SvnPackages.StringEquals(slashedFolderName), item);
     }
 
     /// <summary>
@@ -43,12 +41,9 @@ public static class SvnPackages
     [CompilationArgumentCounts(new int[] { 1, 1 })]
     internal static FSharpFunc<string, bool> containsNewVersion(string version, Uri baseUri)
     {
-      string version2 = version;
       FSharpFunc<Uri, FSharpFunc<string, Uri>> pathCreator = new SvnPackages.BranchPathBuilder();
       bool failValue = true;
-      Uri baseUri2 = baseUri;
-      FSharpFunc<string, bool> result = new SvnPackages.FolderPresenceCheck(version2, pathCreator, failValue, baseUri2);
-      return result;
+      return new SvnPackages.FolderPresenceCheck(version, pathCreator, failValue, baseUri);
     }
 
     /// <summary>
@@ -56,20 +51,17 @@ public static class SvnPackages
     /// descriptor.json, and deletes the folder afterwards.
     /// </summary>
     [CompilationArgumentCounts(new int[] { 1, 1, 1 })]
-    public static Common.OperationResult<string> withDownloadedDescriptor(FileSystem.ExistentPath<FileSystem.SlashedPath> _arg1, Uri sourcePath, FSharpFunc<string, FSharpFunc<string, Common.OperationResult<Unit>>> action)
+    public static Common.OperationResult<string> withDownloadedDescriptor(FileSystem.ExistentPath<FileSystem.SlashedPath> path, Uri sourcePath, FSharpFunc<string, FSharpFunc<string, Common.OperationResult<Unit>>> action)
     {
-      FileSystem.ExistentPath<FileSystem.SlashedPath> path = _arg1;
-      FileSystem.SlashedPath item = path.item;
-      FileSystem.SlashedPath tempPath = item.addStringAndSlash("TempPackagePath");
+      FileSystem.SlashedPath tempPath = path.item.addStringAndSlash("TempPackagePath");
       FileSystem.FileSystemPath descriptorPath = tempPath.addString("descriptor.json");
       // Removes leftovers from an earlier run so the checkout starts from an empty folder.
-      FileSystem.deleteDir((FileSystem.IFileSystemPath)tempPath);
-      DirectoryInfo dir = Directory.CreateDirectory(tempPath.Path);
+      FileSystem.deleteDir(tempPath);
+      Directory.CreateDirectory(tempPath.Path);
       Common.OperationResutBuilder builder = Common.ResultBuilder;
       // Delay defers the checkout until the builder runs the computation; checkout, action and
       // cleanup are chained through Bind, so a failure stops the chain early.
-      Common.OperationResult<string> result = builder.Delay<Common.OperationResult<string>>(new SvnPackages.CheckoutPackage(sourcePath, action, tempPath, descriptorPath, builder));
-      return result;
+      return builder.Delay<Common.OperationResult<string>>(new SvnPackages.CheckoutPackage(sourcePath, action, tempPath, descriptorPath, builder));
     }
 
     /// <summary>
@@ -79,19 +71,12 @@ public static class SvnPackages
     [CompilationArgumentCounts(new int[] { 1, 1, 1 })]
     public static FSharpList<Uri> filterOutVersionPaths(string version, Uri repoUri, FSharpList<string> subPaths)
     {
-      FSharpList<string> list = subPaths;
       FSharpFunc<string, bool> predicate = SvnPackages.containsNewVersion(version, repoUri);
-      FSharpList<string> source = list;
-      IEnumerable<string> sourcePaths = (IEnumerable<string>)source;
       // The checks run in parallel, one listing per subpath, so the order of the resulting list
       // need not follow subPaths.
-      ParallelQuery<string> parallelQuery = PSeqModule.filter<string>(predicate, sourcePaths);
+      ParallelQuery<string> parallelQuery = PSeqModule.filter<string>(predicate, subPaths);
       FSharpFunc<string, Uri> mapping = new SvnPackages.BranchUriBuilder(version, repoUri);
-      ParallelQuery<string> source2 = parallelQuery;
-      ParallelQuery<Uri> parallelQuery2 = PSeqModule.map<string, Uri>(mapping, (IEnumerable<string>)source2);
-      ParallelQuery<Uri> source3 = parallelQuery2;
-      FSharpList<Uri> result = PSeqModule.toList<Uri>((IEnumerable<Uri>)source3);
-      return result;
+      return PSeqModule.toList<Uri>(PSeqModule.map<string, Uri>(mapping, parallelQuery));
     }
     #endregion
 
@@ -109,8 +94,7 @@ public static class SvnPackages
 
       public override bool Invoke(string y)
       {
-        bool result = string.Equals(x, y);
-        return result;
+        return string.Equals(x, y);
       }
     }
 
@@ -127,8 +111,7 @@ public static class SvnPackages
       /// </summary>
       public override Uri Invoke(Uri baseUri, string packageSubPath)
       {
-        Uri result = Uris.op_LessPlusHatGreater(baseUri, packageSubPath + "branches/");
-        return result;
+        return Uris.op_LessPlusHatGreater(baseUri, packageSubPath + "branches/");
       }
     }
 
@@ -160,8 +143,7 @@ public static class SvnPackages
       /// </summary>
       public override bool Invoke(string subPath)
       {
-        bool result = SvnPackages.containsFolder(folderName, pathCreator, failValue, baseUri, subPath);
-        return result;
+        return SvnPackages.containsFolder(folderName, pathCreator, failValue, baseUri, subPath);
       }
     }
 
@@ -183,11 +165,10 @@ public static class SvnPackages
       /// Runs only after the action succeeded, deleting the temp folder and returning the checkout
       /// result; when the action fails, Bind skips this and the folder is left in place.
       /// </summary>
-      public override Common.OperationResult<string> Invoke(Unit _arg3)
+      public override Common.OperationResult<string> Invoke(Unit actionResult)
       {
-        FileSystem.deleteDir((FileSystem.IFileSystemPath)tempPath);
-        Common.OperationResult<string> result = CleanupBuilder.Return<string>(this.result);
-        return result;
+        FileSystem.deleteDir(tempPath);
+        return CleanupBuilder.Return<string>(this.result);
       }
     }
 
@@ -207,13 +188,11 @@ public static class SvnPackages
         this.ActionBuilder = builder;
       }
 
-      public override Common.OperationResult<string> Invoke(string _arg2)
+      public override Common.OperationResult<string> Invoke(string checkoutResult)
       {
-        string checkoutResult = _arg2;
         // The action gets the descriptor path first and the temp folder second; the checkout
         // output is kept as the final result, not the action's.
-        Common.OperationResult<string> result = ActionBuilder.Bind<Unit, string>(action.Invoke(descriptorPath.Path).Invoke(tempPath.Path), new SvnPackages.CleanupAndReturn(tempPath, ActionBuilder, checkoutResult));
-        return result;
+        return ActionBuilder.Bind<Unit, string>(action.Invoke(descriptorPath.Path).Invoke(tempPath.Path), new SvnPackages.CleanupAndReturn(tempPath, ActionBuilder, checkoutResult));
       }
     }
 
@@ -238,8 +217,7 @@ public static class SvnPackages
       public override Common.OperationResult<string> Invoke(Unit unitVar)
       {
         // A failed checkout short-circuits here, so neither the action nor the cleanup runs.
-        Common.OperationResult<string> result = CheckoutBuilder.Bind<string, string>(ConsoleSvn.checkout<FileSystem.SlashedPath>(sourcePath, tempPath), new SvnPackages.ApplyDescriptorAction(action, tempPath, descriptorPath, CheckoutBuilder));
-        return result;
+        return CheckoutBuilder.Bind<string, string>(ConsoleSvn.checkout<FileSystem.SlashedPath>(sourcePath, tempPath), new SvnPackages.ApplyDescriptorAction(action, tempPath, descriptorPath, CheckoutBuilder));
       }
     }
 
@@ -259,8 +237,7 @@ public static class SvnPackages
       {
         // Unlike BranchPathBuilder, this appends the version to reach the branch itself rather
         // than its parent folder.
-        Uri result = Uris.op_LessPlusHatGreater(repoUri, subPath + "branches/" + version);
-        return result;
+        return Uris.op_LessPlusHatGreater(repoUri, subPath + "branches/" + version);
       }
     }
     #endregion

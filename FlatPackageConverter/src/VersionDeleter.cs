@@ -16,8 +16,7 @@ public static partial class VersionDeleter
   [CompilationArgumentCounts(new int[] {1, 1})]
   public static FSharpList<string> getDesriptorPaths<a>(a filter, string wcPath)
   {
-    FSharpList<string> list = ListModule.Map<string, string>((FSharpFunc<string, string>) new VersionDeleter.DescriptorPathBuilder(), FileSystem.getChildDirsExceptSvn(wcPath));
-    return list;
+    return ListModule.Map<string, string>(new VersionDeleter.DescriptorPathBuilder(), FileSystem.getChildDirsExceptSvn(wcPath));
   }
 
   /// <summary>
@@ -38,7 +37,7 @@ public static partial class VersionDeleter
     string versionCaption = "Version";
     // Every descriptor has its "Version" entry removed, one file after another, and a failure on
     // one file stops the remaining files.
-    ListModule.Iterate<string>((FSharpFunc<string, Unit>) new VersionDeleter.VersionRemover(versionCaption), desriptorPaths);
+    ListModule.Iterate<string>(new VersionDeleter.VersionRemover(versionCaption), desriptorPaths);
   }
 
   [Serializable]

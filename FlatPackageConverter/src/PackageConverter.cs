@@ -136,23 +136,23 @@ public static partial class PackageConverter {
     }
 
     public static Common.OperationResult<Unit> moveContentToTemp(string baseUri, string packageSubpath) {
-        var tmpkDirUri = makeTmpDirUri(baseUri, packageSubpath);
+        var tmpDirUri = makeTmpDirUri(baseUri, packageSubpath);
         var packageUri = baseUri + packageSubpath;
         var builder = Common.ResultBuilder;
         return builder.Delay(func((Unit unit) =>
-            builder.Bind(executeSvn("move", ListModule.OfArray(new[] { quoteArgument(packageUri), quoteArgument(tmpkDirUri), commitMessage })), func((string src) => {
-                printLine("Контент пакета перенесен в [%s]", tmpkDirUri);
+            builder.Bind(executeSvn("move", ListModule.OfArray(new[] { quoteArgument(packageUri), quoteArgument(tmpDirUri), commitMessage })), func((string src) => {
+                printLine("Контент пакета перенесен в [%s]", tmpDirUri);
                 return builder.Zero();
             }))));
     }
 
     public static Common.OperationResult<Unit> moveContentToTrunk(string baseUri, string packageSubpath) {
-        var tmpkDirUri = makeTmpDirUri(baseUri, packageSubpath);
+        var tmpDirUri = makeTmpDirUri(baseUri, packageSubpath);
         // The subpath from the listing already ends with a slash, so this gives base/pkg/trunk.
         var packageTrunkUri = baseUri + packageSubpath + "trunk";
         var builder = Common.ResultBuilder;
         return builder.Delay(func((Unit unit) =>
-            builder.Bind(executeSvn("move", ListModule.OfArray(new[] { quoteArgument(tmpkDirUri), quoteArgument(packageTrunkUri), commitMessage })), func((string a) => {
+            builder.Bind(executeSvn("move", ListModule.OfArray(new[] { quoteArgument(tmpDirUri), quoteArgument(packageTrunkUri), commitMessage })), func((string a) => {
                 printLine("Контент пакета перенесен в [%s]", packageTrunkUri);
                 return builder.Zero();
             }))));

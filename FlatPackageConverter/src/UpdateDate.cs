@@ -1,10 +1,10 @@
 using System;
 using System.Diagnostics;
+using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
 using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Core;
-using FSharpFile = System.IO.File;
 
 [CompilationMapping(SourceConstructFlags.Module)]
 public static partial class UpdateDate
@@ -25,7 +25,7 @@ public static partial class UpdateDate
   public static void replaceDateNumber(string content, string descriptorPath, long date)
   {
     string contents = new Regex(UpdateDate.pattern).Replace(content, (date + 1).ToString(), 1);
-    FSharpFile.WriteAllText(descriptorPath, contents, new UTF8Encoding(true));
+    File.WriteAllText(descriptorPath, contents, new UTF8Encoding(true));
   }
 
   /// <summary>
@@ -35,7 +35,7 @@ public static partial class UpdateDate
   [CompilationArgumentCounts(new int[] {1, 1})]
   public static void updateDate(FSharpFunc<string, bool> predicate, string descriptorPath)
   {
-    var content = FSharpFile.ReadAllText(descriptorPath);
+    var content = File.ReadAllText(descriptorPath);
     if (!predicate.Invoke(content))
       return;
 
@@ -44,21 +44,19 @@ public static partial class UpdateDate
     if (matchResult == null)
       return;
 
-    FSharpList<string> f = matchResult.Value;
     // Only the first captured group is used, and it must parse as a long; a non-numeric capture
     // throws FormatException here.
-    UpdateDate.replaceDateNumber(content, descriptorPath, long.Parse(ListModule.Head<string>(f)));
+    UpdateDate.replaceDateNumber(content, descriptorPath, long.Parse(ListModule.Head<string>(matchResult.Value)));
   }
 
   public static void updateModifiedDate(string wcPath)
   {
     // The filter passed here is not used by getDesriptorPaths, which returns one descriptor path
     // for every child directory except the version-control one.
-    FSharpList<string> a = VersionDeleter.getDesriptorPaths<FSharpFunc<object, bool>>(new UpdateDate.ObjectFilter(), wcPath);
-    FSharpFunc<string, bool> pred = new UpdateDate.StringFilter();
+    FSharpList<string> descriptorPaths = VersionDeleter.getDesriptorPaths<FSharpFunc<object, bool>>(new UpdateDate.ObjectFilter(), wcPath);
     // Files are processed one at a time in list order, and an exception from one file stops the
     // rest of the list.
-    ListModule.Iterate<string>((FSharpFunc<string, Unit>) new UpdateDate.UpdateDateAction(pred), a);
+    ListModule.Iterate<string>(new UpdateDate.UpdateDateAction(new UpdateDate.StringFilter()), descriptorPaths);
   }
 
   [Serializable]
